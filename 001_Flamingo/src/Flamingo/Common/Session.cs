@@ -15,8 +15,9 @@ namespace Flamingo.Common
         public Session(AppSettings setting)
         {
             _setting = setting;
-            // Only the session id is loaded from settings here; Balance stays 0 until it is set.
+            // Both values are loaded from settings here.
             _session = setting.SessionId;
+            _balance = setting.Balance;
         }
 
         public string SessionId

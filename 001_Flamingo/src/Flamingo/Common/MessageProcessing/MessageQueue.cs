@@ -157,8 +157,8 @@ namespace Flamingo.Common.MessageProcessing
 					}
 					catch (SessionLostException ex)
 					{
-						// After a fresh login, completed stays true, so this request is not
-						// re-run.
+						// After a fresh login, the request runs again.
+						completed = false;
 						await _authFacade.Login(CancellationToken.None);
 					}
 					catch (Exception ex)

@@ -1,7 +1,7 @@
 using System;
 using Flamingo.Common.Services.Auth;
 using Flamingo.Common.Services.Dashboard;
-using Flamingo.Network.Api;
+using Network.Api;
 
 namespace Flamingo.Common.Services
 {

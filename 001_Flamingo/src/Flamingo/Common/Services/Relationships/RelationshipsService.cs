@@ -3,8 +3,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Flamingo.Common.Utils;
-using Flamingo.Common.Utils.PhoneBookUtils;
-using Flamingo.Network.Services;
+using static Flamingo.Common.Utils.PhoneBookUtils;
+using Network.Services;
 
 namespace Flamingo.Common.Services.Relationships
 {

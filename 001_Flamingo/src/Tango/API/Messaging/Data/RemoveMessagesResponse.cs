@@ -1,0 +1,4 @@
+namespace Tango.API.Messaging.Data {
+    public class RemoveMessagesResponse {
+    }
+}
