@@ -76,9 +76,7 @@ namespace Flamingo.Droid
                 view.FindViewById<RelativeLayout>(Resource.Id.outgoing_container).Visibility = ViewStates.Gone;
                 view.FindViewById<RelativeLayout>(Resource.Id.incoming_container).Visibility = ViewStates.Visible;
 
-                // Both branches take the outgoing content layout, so the fading background is
-                // applied to that layout.
-                messageContent = view.FindViewById<LinearLayout>(Resource.Id.outgoing_content);
+                messageContent = view.FindViewById<LinearLayout>(Resource.Id.incoming_content);
                 textView = view.FindViewById<TextView>(Resource.Id.incoming_text);
                 progressBar = view.FindViewById<ProgressBar>(Resource.Id.incoming_progressbar);
             }

@@ -55,8 +55,7 @@ namespace Flamingo.Droid
             get
             {
                 var telephonyManager = (TelephonyManager)_context.GetSystemService(Context.TelephonyService);
-                // True exactly when the telephony manager reports PhoneType.None.
-                return telephonyManager.PhoneType == PhoneType.None;
+                return telephonyManager.PhoneType != PhoneType.None;
             }
         }
 

@@ -7,7 +7,6 @@ using Flamingo.Common.Settings;
 using Flamingo.Droid.Notifications;
 using Android.Content.PM;
 using Flamingo.Common.Systems;
-using Flamingo.Common.Extensions;
 using HockeyApp;
 using System.Diagnostics;
 using Flamingo.Common.Utils;

@@ -24,13 +24,11 @@ namespace Flamingo.Droid
         }
 
         /// <summary>
-        /// Height is derived from the width spec, so the layout is 4:3 rather than square.
+        /// Height is measured with the width spec, so the layout is square.
         /// </summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {          
-            // Scaling the whole spec also scales its mode bits; e.g. a width of 400 yields a
-            // height of 300 only when the product still decodes to a valid spec.
-            base.OnMeasure(widthMeasureSpec, widthMeasureSpec*3/4);
+            base.OnMeasure(widthMeasureSpec, widthMeasureSpec);
             SetMeasuredDimension(MeasuredWidth, MeasuredHeight);
         }
     }
