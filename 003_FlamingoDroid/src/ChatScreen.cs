@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Android.App;
 using Android.Content.PM;
@@ -68,22 +69,24 @@ namespace Flamingo.Droid
 		}
 
 		/// <summary>
-		/// Takes this contact's stored messages out of storage, newest first, and shows them oldest
-		/// first.
+		/// Takes this contact's stored messages out of storage and shows them oldest first; those
+		/// of the same second in the order they were stored.
 		/// </summary>
 		bool LoadMessages ()
 		{
 			var dataProvider = FlamingoApp.Bootstrapper.Resolve<DataProvider> ();
 			var phone = long.Parse (_contact.Phone.E164);
-			var count = _messages.Count;
+			var taken = new List<IncomingMessage> ();
 			IncomingMessage message;
 			while ((message = dataProvider.GetMessageByPhone (phone)) != null) {
-				_messages.Insert (count, new ChatMessage (message.Message, message.Time,
-					message.Notification ? ChatMessage.MessageType.Notification : ChatMessage.MessageType.Incoming));
+				taken.Add (message);
 				dataProvider.DeleteMessage (message);
 			}
+			foreach (var m in taken.OrderBy (x => x.Time).ThenBy (x => x.ID))
+				_messages.Add (new ChatMessage (m.Message, m.Time,
+					m.Notification ? ChatMessage.MessageType.Notification : ChatMessage.MessageType.Incoming));
 			_adapter.NotifyDataSetChanged ();
-			return _messages.Count > count;
+			return taken.Count > 0;
 		}
 
 		void Redraw ()

@@ -114,6 +114,15 @@ namespace Flamingo.Tests
         {
             return Next("SMS to " + phone + ": ").Trim();
         }
+
+        /// <summary>
+        /// Ends the server (as a lost connection to it); Dispose may follow.
+        /// </summary>
+        public void Stop()
+        {
+            Process.Kill(true);
+            Process.WaitForExit();
+        }
     }
 
     /// <summary>
@@ -123,7 +132,11 @@ namespace Flamingo.Tests
     {
         private int _read;
 
-        public DeviceProcess(ServerProcess server, string dataDir) : base("Device", server.Url, "--data", dataDir)
+        public DeviceProcess(ServerProcess server, string dataDir) : this(server.Url, dataDir)
+        {
+        }
+
+        public DeviceProcess(string serverUrl, string dataDir) : base("Device", serverUrl, "--data", dataDir)
         {
         }
 
