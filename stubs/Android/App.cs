@@ -39,7 +39,6 @@ namespace Android.Content
 
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
         public void StartService(Intent service) => App.ActivityThread.StartService(service);
-        public void SendBroadcast(Intent intent) => App.ActivityThread.SendBroadcast(intent);
     }
 
     [Flags]
@@ -47,7 +46,7 @@ namespace Android.Content
 
     public enum FileCreationMode { Private = 0 }
 
-    public class Intent : Java.Lang.Object, IParcelable
+    public class Intent : Java.Lang.Object
     {
         public const string ActionMain = "android.intent.action.MAIN", ActionView = "android.intent.action.VIEW",
             ActionBootCompleted = "android.intent.action.BOOT_COMPLETED", CategoryLauncher = "android.intent.category.LAUNCHER";
@@ -173,7 +172,7 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum ScreenOrientation { Portrait = 1 }
 
     [Flags]
     public enum PackageInfoFlags { Permissions = 0x1000 }
@@ -282,8 +281,6 @@ namespace Android.App
         public static Context Context { get; internal set; }
         public static System.Threading.SynchronizationContext SynchronizationContext { get; internal set; }
 
-        public virtual void OnCreate() { }
-
         public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => _callbacks.Add(callback);
 
         internal void Dispatch(Action<IActivityLifecycleCallbacks> call) { foreach (var c in _callbacks.ToList()) call(c); }
@@ -317,7 +314,6 @@ namespace Android.App
         internal readonly List<Dialog> Dialogs = new List<Dialog>();
         internal readonly IBinder Token = new WindowToken();
 
-        public Intent Intent { get; set; }
         public string Title { get; set; }
         public ActionBar ActionBar { get; } = new ActionBar();
         public FragmentManager FragmentManager { get; }
@@ -330,11 +326,10 @@ namespace Android.App
 
         public Activity() { FragmentManager = new FragmentManager(this); }
 
-        internal void Attach(Intent intent, ActivityAttribute attr, string title) { Intent = intent; Attr = attr; Title = title; }
+        internal void Attach(ActivityAttribute attr, string title) { Attr = attr; Title = title; }
 
         protected virtual void OnCreate(Bundle savedInstanceState) => Application.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
         protected virtual void OnStart() => Application.Dispatch(c => c.OnActivityStarted(this));
-        protected virtual void OnRestart() { }
         protected virtual void OnResume() => Application.Dispatch(c => c.OnActivityResumed(this));
         protected virtual void OnPause() => Application.Dispatch(c => c.OnActivityPaused(this));
         protected virtual void OnStop() => Application.Dispatch(c => c.OnActivityStopped(this));
@@ -342,9 +337,8 @@ namespace Android.App
 
         internal void Create() { _state = State.Created; OnCreate(null); }
 
-        internal void StartAndResume(bool restart)
+        internal void StartAndResume()
         {
-            if (_state == State.Stopped) OnRestart();
             if (_state == State.Created || _state == State.Stopped) { _state = State.Started; OnStart(); }
             if (_state != State.Resumed) { _state = State.Resumed; OnResume(); }
         }
@@ -373,7 +367,7 @@ namespace Android.App
         public override void StartActivity(Intent intent) => ActivityThread.StartActivity(intent);
         public bool RequestWindowFeature(WindowFeatures featureId) => true;
         public void SetContentView(int layoutResID) { Content = LayoutInflater.Inflate(layoutResID, null); }
-        public T FindViewById<T>(int id) where T : View => (T)Content?.FindViewById(id);
+        public T FindViewById<T>(int id) where T : View => (T)Content?.Find(id);
         public void RunOnUiThread(Action action) => ActivityThread.Ui.Run(action);
     }
 
@@ -392,7 +386,6 @@ namespace Android.App
 
     public class Service : Context
     {
-        public virtual void OnCreate() { }
         internal virtual void Start(Intent intent) { }
     }
 
@@ -411,14 +404,13 @@ namespace Android.App
         }
     }
 
-    public enum PendingIntentFlags { None = 0 }
+    public enum PendingIntentFlags { }
 
     public class PendingIntent : Java.Lang.Object, IParcelable
     {
-        internal readonly Intent Intent;
-        PendingIntent(Intent intent) { Intent = intent; }
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
+        PendingIntent() { }
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
     }
 
     [Flags]
@@ -427,18 +419,16 @@ namespace Android.App
     public class Notification : Java.Lang.Object
     {
         internal string ContentTitle, ContentText;
-        internal PendingIntent ContentIntent;
 
-        public Notification(int icon, string tickerText) { Icon = icon; TickerText = tickerText; }
+        public Notification(int icon, string tickerText) { Icon = icon; }
 
         public int Icon { get; set; }
-        public string TickerText { get; set; }
         public Android.Net.Uri Sound { get; set; }
         public NotificationFlags Flags { get; set; }
 
         public void SetLatestEventInfo(Context context, string contentTitle, string contentText, PendingIntent contentIntent)
         {
-            ContentTitle = contentTitle; ContentText = contentText; ContentIntent = contentIntent;
+            ContentTitle = contentTitle; ContentText = contentText;
         }
     }
 
@@ -519,7 +509,6 @@ namespace Android.App
                 _dialog.Adapter = adapter; _dialog.OnItem = handler; return this;
             }
 
-            public AlertDialog Create() => _dialog;
             public AlertDialog Show() { _dialog.Show(); return _dialog; }
         }
     }

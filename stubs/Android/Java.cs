@@ -76,7 +76,7 @@ namespace Java.Util
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { }
 
     // Names the app's Resource class, whose constants map resource names to ids.
     [AttributeUsage(AttributeTargets.Assembly)]

@@ -26,7 +26,6 @@ namespace Android.Support.V4.View
         PagerAdapter _adapter;
         int _current;
         readonly Dictionary<int, Android.Views.View> _pages = new Dictionary<int, Android.Views.View>();
-        readonly List<IOnPageChangeListener> _listeners = new List<IOnPageChangeListener>();
 
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
@@ -36,11 +35,7 @@ namespace Android.Support.V4.View
             set { _adapter = value; _current = 0; _pages.Clear(); Children.Clear(); Populate(); }
         }
 
-        public int CurrentItem
-        {
-            get => _current;
-            set => SetCurrentItem(value, false);
-        }
+        public int CurrentItem => _current;
 
         public void SetCurrentItem(int item, bool smoothScroll)
         {
@@ -49,10 +44,7 @@ namespace Android.Support.V4.View
             if (item == _current) return;
             _current = item;
             Populate();
-            foreach (var l in _listeners.ToList()) l.OnPageSelected(item);
         }
-
-        public void AddOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Add(listener);
 
         void Populate()
         {
@@ -96,7 +88,7 @@ namespace DK.Ostebaronen.Droid.ViewPagerIndicator
 {
     using Android.Support.V4.View;
 
-    public interface IPageIndicator : ViewPager.IOnPageChangeListener
+    public interface IPageIndicator
     {
         void SetViewPager(ViewPager view);
     }
@@ -111,12 +103,7 @@ namespace DK.Ostebaronen.Droid.ViewPagerIndicator
         {
             if (view.Adapter == null) throw new InvalidOperationException("ViewPager does not have adapter instance.");
             _pager = view;
-            view.AddOnPageChangeListener(this);
         }
-
-        public void OnPageScrollStateChanged(int state) { }
-        public void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
-        public void OnPageSelected(int position) { }
 
         internal override string Describe() =>
             _pager == null ? null : string.Concat(Enumerable.Range(0, _pager.Adapter.Count).Select(i => i == _pager.CurrentItem ? '*' : 'o'));

@@ -39,7 +39,7 @@ namespace Android.Net.Wifi
 
 namespace Android.Telephony
 {
-    public enum PhoneType { None = 0, Gsm = 1, Cdma = 2, Sip = 3 }
+    public enum PhoneType { None = 0, Gsm = 1 }
 
     public class TelephonyManager : Java.Lang.Object
     {
@@ -49,7 +49,7 @@ namespace Android.Telephony
 
 namespace Android.Media
 {
-    public enum Stream { VoiceCall = 0, System = 1, Ring = 2, Music = 3, Alarm = 4, Notification = 5 }
+    public enum Stream { Notification = 5 }
 
     public class AudioManager : Java.Lang.Object
     {
@@ -80,7 +80,7 @@ namespace Android.Media
 
 namespace Android.Database
 {
-    public interface ICursor : IDisposable
+    public interface ICursor
     {
         bool MoveToFirst();
         bool MoveToNext();

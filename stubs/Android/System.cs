@@ -59,8 +59,6 @@ namespace Android.App
             if (error != null) ExceptionDispatchInfo.Throw(error);
         }
 
-        public override SynchronizationContext CreateCopy() => this;
-
         internal void Run(Action action) { if (IsCurrent) action(); else Post(_ => action(), null); }
     }
 
@@ -84,7 +82,7 @@ namespace Android.App
 
     internal static class ActivityThread
     {
-        const string AndroidNs = "http://schemas.android.com/apk/res/android";
+        internal const string AndroidNs = "http://schemas.android.com/apk/res/android";
         internal static Assembly App;
         internal static string AppDir, DataDir, Package, VersionName, AppLabel;
         internal static HashSet<string> Permissions;
@@ -101,11 +99,10 @@ namespace Android.App
         static readonly HashSet<string> Styles = new HashSet<string>();
         static readonly Dictionary<string, Java.Lang.Object> SystemServices = new Dictionary<string, Java.Lang.Object>();
 
-        internal static void Boot(Assembly app, string appDir, string dataDir, string locale)
+        internal static void Boot(Assembly app, string appDir, string dataDir)
         {
             App = app; AppDir = appDir; DataDir = Directory.CreateDirectory(dataDir).FullName;
-            var parts = locale.Split('_');
-            Locale = new Java.Util.Locale(parts[0], parts.Length > 1 ? parts[1] : "");
+            Locale = new Java.Util.Locale("en", "US");
             var resource = app.GetType(app.GetCustomAttribute<Android.Runtime.ResourceDesignerAttribute>().FullName, true);
             foreach (var kind in resource.GetNestedTypes())
             {
@@ -126,10 +123,8 @@ namespace Android.App
             Ui = new Looper();
             Ui.Send(_ =>
             {
-                var type = app.GetTypes().FirstOrDefault(t => t.IsSubclassOf(typeof(Application))) ?? typeof(Application);
-                Application.Context = Application = (Application)Activator.CreateInstance(type);
+                Application.Context = Application = new Application();
                 Application.SynchronizationContext = Ui;
-                Application.OnCreate();
             }, null);
         }
 
@@ -228,11 +223,11 @@ namespace Android.App
             Top?.Pause();
             KeyboardShown = false;
             var activity = (Activity)Activator.CreateInstance(type);
-            activity.Attach(intent, attr, Text(attr.Label) ?? AppLabel);
+            activity.Attach(attr, Text(attr.Label) ?? AppLabel);
             Stack.Add(activity);
             activity.Create();
             if (activity.Finishing) return;
-            activity.StartAndResume(false);
+            activity.StartAndResume();
             foreach (var a in below.Where(a => Stack.Contains(a)))
             {
                 if (clear) { a.Stop(); Destroy(a); }
@@ -250,7 +245,7 @@ namespace Android.App
                 var wasTop = activity == Top;
                 activity.Pause();
                 Stack.Remove(activity);
-                if (wasTop) Top?.StartAndResume(true);
+                if (wasTop) Top?.StartAndResume();
                 activity.Stop();
                 Destroy(activity);
             }, null);
@@ -264,7 +259,7 @@ namespace Android.App
 
         internal static void Background() { Top?.Pause(); Top?.Stop(); }
 
-        internal static void Foreground() { if (Top == null) LaunchMain(); else Top.StartAndResume(true); }
+        internal static void Foreground() { if (Top == null) LaunchMain(); else Top.StartAndResume(); }
 
         internal static void StartService(Intent intent)
         {
@@ -278,10 +273,7 @@ namespace Android.App
             Ui.Post(_ =>
             {
                 if (!Services.TryGetValue(type, out var service))
-                {
                     Services[type] = service = (Service)Activator.CreateInstance(type);
-                    service.OnCreate();
-                }
                 service.Start(intent);
             }, null);
         }

@@ -22,7 +22,7 @@ namespace Android.Views
     public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
 
     [Flags]
-    public enum GravityFlags { Left = 3, Right = 5, Center = 17 }
+    public enum GravityFlags { Left = 3, Right = 5 }
 
     public enum WindowFeatures { ActionBar = 8 }
 
@@ -42,7 +42,6 @@ namespace Android.Views
     public class View : Java.Lang.Object
     {
         public const int NoId = -1;
-        const string AndroidNs = "http://schemas.android.com/apk/res/android";
 
         public View(Context context) { Context = context; }
 
@@ -50,13 +49,11 @@ namespace Android.Views
         {
             var id = Attr(attrs, "id");
             if (id != null) Id = App.ActivityThread.Ref(id);
-            var visibility = Attr(attrs, "visibility");
-            if (visibility != null) Visibility = Enum.Parse<ViewStates>(visibility, true);
         }
 
         protected View(IntPtr javaReference, JniHandleOwnership transfer) { }
 
-        internal static string Attr(IAttributeSet attrs, string name) => attrs?.GetAttributeValue(AndroidNs, name);
+        internal static string Attr(IAttributeSet attrs, string name) => attrs?.GetAttributeValue(App.ActivityThread.AndroidNs, name);
 
         public Context Context { get; }
         public int Id { get; set; } = NoId;
@@ -64,7 +61,6 @@ namespace Android.Views
         public int MeasuredWidth { get; private set; }
         public int MeasuredHeight { get; private set; }
         public IBinder WindowToken => (Context as Activity)?.Token;
-        internal Color? Background;
 
         public event EventHandler Click;
 
@@ -74,9 +70,8 @@ namespace Android.Views
             return Click != null;
         }
 
-        public void SetBackgroundColor(Color color) { Background = color; }
+        public void SetBackgroundColor(Color color) { }
 
-        public View FindViewById(int id) => Find(id);
         public T FindViewById<T>(int id) where T : View => (T)Find(id);
         internal virtual View Find(int id) => Id == id ? this : null;
 
@@ -227,17 +222,15 @@ namespace Android.Widget
             get => _text;
             set
             {
-                var before = _text.Length;
                 _text = value ?? "";
-                TextChanged?.Invoke(this, new TextChangedEventArgs(_text, 0, before, _text.Length));
+                TextChanged?.Invoke(this, new TextChangedEventArgs(_text));
             }
         }
 
         public string Hint { get; set; }
         public GravityFlags Gravity { get; set; }
-        internal Color? TextColor;
 
-        public void SetTextColor(Color color) { TextColor = color; }
+        public void SetTextColor(Color color) { }
 
         internal override string Describe() => _text == "" && Hint != null ? "(" + Hint + ")" : "\"" + _text + "\"";
     }
@@ -292,7 +285,6 @@ namespace Android.Widget
     public interface IListAdapter
     {
         int Count { get; }
-        long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
     }
 
@@ -322,7 +314,6 @@ namespace Android.Widget
 
         public IListAdapter Adapter
         {
-            get => _adapter;
             set
             {
                 if (_adapter is BaseAdapter old) old.Changed -= RequestLayout;
@@ -342,23 +333,17 @@ namespace Android.Widget
                 Children.Add(_adapter.GetView(i, i < old.Count ? old[i] : null, this));
         }
 
-        public bool PerformItemClick(View view, int position, long id)
+        internal bool PerformItemClick(int position)
         {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(position));
             return ItemClick != null;
         }
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent; View = view; Position = position; Id = id;
-            }
+            internal ItemClickEventArgs(int position) { Position = position; }
 
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
     }
 
@@ -401,15 +386,9 @@ namespace Android.Text
 {
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
-        {
-            Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount;
-        }
+        internal TextChangedEventArgs(IEnumerable<char> text) { Text = text; }
 
         public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
     }
 }
 
