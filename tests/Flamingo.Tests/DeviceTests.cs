@@ -1,25 +1,13 @@
-using System;
-using System.IO;
 using Xunit;
 
 namespace Flamingo.Tests
 {
-    public class DeviceTests : IDisposable
+    public class DeviceTests : PhoneTestBase
     {
-        private readonly string _data = Path.Combine(Path.GetTempPath(), "flamingo-device-" + Guid.NewGuid().ToString("N"));
-        private readonly ServerProcess _server = new ServerProcess();
-
-        public void Dispose()
-        {
-            _server.Dispose();
-            if (Directory.Exists(_data))
-                Directory.Delete(_data, true);
-        }
-
         [Fact]
         public void FirstLaunchShowsTheTutorialBackWalksItsPagesContinueOpensRegistration()
         {
-            using var device = new DeviceProcess(_server, _data);
+            using var device = new DeviceProcess(Server, Dir());
             var first = device.Send("launch");
             Assert.Contains("activity: TutorialScreen", first);
             Assert.Contains("Tutorial_Slide1", first);
@@ -37,30 +25,25 @@ namespace Flamingo.Tests
         [Fact]
         public void TheInstallReferrerBroadcastIsStored()
         {
-            using var device = new DeviceProcess(_server, _data);
+            var dir = Dir();
+            using var device = new DeviceProcess(Server, dir);
             device.Send("launch");
             var screen = device.Send("broadcast com.android.vending.INSTALL_REFERRER referrer=utm_source%3Dnews%26utm_campaign%3Dspring");
             Assert.Contains("Referrer: utm_source=news&utm_campaign=spring;", screen);
             device.Quit();
-            var stored = File.ReadAllText(Path.Combine(_data, "shared_prefs", "flamingo.preferences.xml"));
-            Assert.Contains("<string name=\"InstallReferrer\">\"utm_source=news&amp;utm_campaign=spring\"</string>", stored);
+            Assert.Equal("utm_source=news&amp;utm_campaign=spring", Pref(dir, "InstallReferrer"));
         }
 
         [Fact]
         public void SettingsSurviveARestartWithTheSameDataFolder()
         {
-            using (var device = new DeviceProcess(_server, _data))
+            var dir = Dir();
+            using (var device = new DeviceProcess(Server, dir))
             {
-                device.Send("launch");
-                device.Send("page tutorial_pager 2");
-                device.Send("tap Tutorial_confirmButton");
-                device.Send("type phone_field 2015550123");
-                device.Send("tap register_button");
-                device.Send("type code_field " + _server.SmsCode("12015550123"));
-                Assert.Contains("activity: MainTabbedScreen", device.Send("tap verify_button"));
+                Assert.Contains("activity: MainTabbedScreen", Register(device, "2015550123"));
                 device.Quit();
             }
-            using (var device = new DeviceProcess(_server, _data))
+            using (var device = new DeviceProcess(Server, dir))
                 Assert.Contains("activity: MainTabbedScreen", device.Send("launch"));
         }
     }
