@@ -57,6 +57,7 @@ namespace Flamingo.Droid
 			}
 			settings.InstallId = null;
 			settings.Phone = null;
+			settings.PrivateCryptographicKey = null;
 			Bootstrapper.Resolve<Session> ().SessionId = null;
 			Bootstrapper.Resolve<DataProvider> ().DeleteAccount ();
 

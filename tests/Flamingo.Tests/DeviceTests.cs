@@ -44,7 +44,11 @@ namespace Flamingo.Tests
                 device.Quit();
             }
             using (var device = new DeviceProcess(Server, dir))
-                Assert.Contains("activity: MainTabbedScreen", device.Send("launch"));
+            {
+                var restarted = device.Send("launch");
+                Assert.Contains("activity: MainTabbedScreen", restarted);
+                Assert.Contains("balance_label TextView \"Balance: 10\"", restarted);
+            }
         }
     }
 }

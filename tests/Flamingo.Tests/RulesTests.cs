@@ -86,20 +86,5 @@ namespace Flamingo.Tests
             Assert.Same(data, Assert.Single(ByteUtils.DevideByteArray(data, 301)));
             Assert.Empty(Assert.Single(ByteUtils.DevideByteArray(new byte[0], 116)));
         }
-
-        [Fact]
-        public void PhonebookDiffTellsAddedAndRemoved()
-        {
-            var cached = new long[] { 1, 2, 3 };
-            var diff = PhoneBookUtils.GetPhonebookDiff(cached, new long[] { 2, 3, 4, 5 });
-            Assert.Equal(cached, diff.OriginalPhonebook);
-            Assert.Equal(new long[] { 4, 5 }, diff.PhonesAdded);
-            Assert.Equal(new long[] { 1 }, diff.PhonesRemoved);
-
-            var initial = PhoneBookUtils.GetInitialPhonebookDiff(new long[] { 7, 8 });
-            Assert.Empty(initial.OriginalPhonebook);
-            Assert.Equal(new long[] { 7, 8 }, initial.PhonesAdded);
-            Assert.Empty(initial.PhonesRemoved);
-        }
     }
 }

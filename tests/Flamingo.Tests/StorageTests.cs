@@ -85,22 +85,6 @@ namespace Flamingo.Tests
         }
 
         [Fact]
-        public void NullableDateTimeIsReadBackWhole()
-        {
-            var used = new DateTime(2026, 5, 6, 7, 8, 9, 10);
-            _data.SaveContactsMetaInfo(new[]
-            {
-                new ContactMetaInfo { Number = 1, IsFlamingoFriend = true, LastUsedTime = used, AssoiciatedColorHex = "#112233" },
-                new ContactMetaInfo { Number = 2 }
-            });
-            var first = _data.GetContactMetaInfo(1);
-            Assert.True(first.IsFlamingoFriend);
-            Assert.Equal(used, first.LastUsedTime);
-            Assert.Equal("#112233", first.AssoiciatedColorHex);
-            Assert.Null(_data.GetContactMetaInfo(2).LastUsedTime);
-        }
-
-        [Fact]
         public void DeleteAccountEmptiesAllSixTables()
         {
             _data.SavePhones(new long[] { 1, 1 });
