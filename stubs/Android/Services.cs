@@ -156,7 +156,7 @@ namespace Android.Provider
             var file = Path.Combine(ActivityThread.DataDir, "contacts.txt");
             foreach (var f in File.Exists(file) ? File.ReadAllLines(file).Select(l => l.Split('|')) : Enumerable.Empty<string[]>())
             {
-                var kind = Enum.TryParse<PhoneDataKind>(f[3], true, out var k) && k != PhoneDataKind.Custom ? k : PhoneDataKind.Custom;
+                var kind = Enum.TryParse<PhoneDataKind>(f[3], true, out var k) ? k : PhoneDataKind.Custom;
                 yield return new Dictionary<string, object>
                 {
                     ["contact_id"] = f[0], ["display_name"] = f[1], ["photo_id"] = Photo(f[0]) == null ? null : f[0],

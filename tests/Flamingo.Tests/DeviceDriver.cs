@@ -90,7 +90,7 @@ namespace Flamingo.Tests
             WaitFor(l => l.Contains("Now listening on"), 0);
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();

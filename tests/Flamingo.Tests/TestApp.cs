@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -35,10 +34,7 @@ namespace Flamingo.Tests
 
         private FakeServer()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            Url = "http://127.0.0.1:" + ServerProcess.FreePort();
             var listener = new HttpListener();
             listener.Prefixes.Add(Url + "/");
             listener.Start();
