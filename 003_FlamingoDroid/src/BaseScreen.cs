@@ -25,6 +25,9 @@ namespace Flamingo.Droid
         protected override void OnResume ()
         {
             base.OnResume ();
+            // Registers again when this screen comes back, as the screen it opened clears the
+            // registration when it is destroyed.
+            FlamingoApp.CurrentActivity = this;
             // Usage tracking is paired with resume and pause, so only foreground time is counted.
             HockeyApp.Tracking.StartUsage (this);
         }
@@ -39,7 +42,7 @@ namespace Flamingo.Droid
         {
             base.OnDestroy ();
             // Clear only if this screen is still registered. A newer activity may already have
-            // replaced it in its own OnCreate.
+            // replaced it in its own OnCreate or OnResume.
             if (FlamingoApp.CurrentActivity == this) {
                 FlamingoApp.CurrentActivity = null;
             }

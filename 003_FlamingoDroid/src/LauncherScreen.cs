@@ -31,6 +31,8 @@ namespace Flamingo.Droid
 
 		protected override async void OnCreate(Bundle bundle)
 		{
+			base.OnCreate(bundle);
+
 			try
 			{
 				_tracker = new AndroidAppsFlyerService(this);
@@ -38,8 +40,6 @@ namespace Flamingo.Droid
 
 				Stopwatch stopwatch = new Stopwatch();
 				stopwatch.Start();
-
-				base.OnCreate(bundle);
 
 				FlamingoApp.Initialize(this);
 
@@ -66,6 +66,7 @@ namespace Flamingo.Droid
 			}
 			catch (Exception ex)
 			{
+				FlamingoApp.LogDebug("LauncherScreen", "OnCreate", ex.ToString());
 			}
 		}
 

@@ -16,7 +16,7 @@ namespace Flamingo.Droid
     public class RequestFacadeAndroid : RequestFacade
     {
         private readonly Activity _context;
-        private bool _showingHandleNoInternetAccess;
+        private int _showingHandleNoInternetAccess;
 
         public RequestFacadeAndroid (AuthFacade authFacade, Activity context) : base (authFacade)
         {
@@ -52,8 +52,7 @@ namespace Flamingo.Droid
             // The flag stops repeated failures from stacking several no-internet dialogs. Only the
             // Ok button clears it. The error is logged on every call, even when no dialog is
             // shown.
-            if (FlamingoApp.CurrentActivity != null && !_showingHandleNoInternetAccess) {
-                _showingHandleNoInternetAccess = true;
+            if (FlamingoApp.CurrentActivity != null && Interlocked.Exchange (ref _showingHandleNoInternetAccess, 1) == 0) {
                 // RunOnUiThread lets this handler be called from any thread. The dialog itself is
                 // built on the UI thread.
                 FlamingoApp.CurrentActivity.RunOnUiThread (() => 
@@ -63,7 +62,7 @@ namespace Flamingo.Droid
                         builder.SetCancelable (false);
                         builder.SetPositiveButton ("Ok", (s, e) => 
                             {
-                                _showingHandleNoInternetAccess = false;
+                                _showingHandleNoInternetAccess = 0;
                             });
                         builder.Show ();
                     });

@@ -85,12 +85,20 @@ namespace Flamingo.Droid
 	public class TutorialPageFragment : Fragment
 	{
 		/// <summary>
-		/// The position lives only in this field, so a fragment recreated by the system through a
-		/// default constructor would not receive it.
+		/// The system recreates a fragment through this constructor and hands it its arguments
+		/// again.
+		/// </summary>
+		public TutorialPageFragment () : base()
+		{
+		}
+
+		/// <summary>
+		/// The position is kept in the arguments, so a recreated fragment receives it too.
 		/// </summary>
 		public TutorialPageFragment (int position) : base()
 		{
-			_slidePosition = position;
+			Arguments = new Bundle ();
+			Arguments.PutInt ("position", position);
 		}
 
 		public static TutorialPageFragment NewInstance (int position)
@@ -103,6 +111,7 @@ namespace Flamingo.Droid
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) 
 		{
 			View root = inflater.Inflate (Resource.Layout.TutorialPageView, container, false);
+			_slidePosition = Arguments.GetInt ("position");
 
 			// All slides and the button start hidden, and only the one for this position is shown;
 			// an unknown position shows nothing.

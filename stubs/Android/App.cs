@@ -236,6 +236,8 @@ namespace Android.OS
     {
         internal readonly Dictionary<string, object> Map = new Dictionary<string, object>();
         public string GetString(string key) => Map.TryGetValue(key, out var v) ? v as string : null;
+        public int GetInt(string key) => Map.TryGetValue(key, out var v) ? (int)v : 0;
+        public void PutInt(string key, int value) => Map[key] = value;
     }
 
     public static class Build
@@ -374,6 +376,7 @@ namespace Android.App
     public class Fragment : Java.Lang.Object
     {
         public Activity Activity { get; internal set; }
+        public Bundle Arguments { get; set; }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
     }

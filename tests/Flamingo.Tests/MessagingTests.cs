@@ -24,13 +24,13 @@ namespace Flamingo.Tests
         }
 
         [Fact]
-        public async Task QueueRunsInOrderRetriesAndRunsAgainAfterALostSession()
+        public async Task QueueRunsInOrderRetriesRunsAgainAfterALostSessionAndStartsAgainAfterAStop()
         {
             using (var app = new TestApp())
             {
                 var server = FakeServer.Instance;
                 var liveSession = "s2";
-                server.Handle = (method, body) => method == "login" ? "{\"session\":\"s2\"}"
+                server.Handle = (method, body) => method == "login" ? (server.Bodies("login").Count == 1 ? "E_BUSY" : "{\"session\":\"s2\"}")
                     : (string)body["session"] == liveSession ? "{}" : "E_SESSION_EXPIRED";
                 app.Resolve<AppSettings>().InstallId = "install-1";
                 app.Resolve<Session>().SessionId = "s1";
@@ -48,10 +48,23 @@ namespace Flamingo.Tests
                 Assert.Equal(new[] { 1, 2, 3 }, order);
                 Assert.Equal(2, tries);
                 await Within(sent);
-                Assert.Equal(new[] { "sendMessage", "login", "sendMessage" }, server.Requests.Select(r => r.Item1));
-                Assert.Equal("install-1", (string)server.Bodies("login")[0]["installId"]);
-                Assert.Equal(new[] { "s1", "s2" }, server.Bodies("sendMessage").Select(b => (string)b["session"]));
-                Assert.Equal("hi", (string)server.Bodies("sendMessage")[1]["messageText"]);
+                Assert.Equal(new[] { "sendMessage", "login", "sendMessage", "login", "sendMessage" }, server.Requests.Select(r => r.Item1));
+                Assert.Equal("install-1", (string)server.Bodies("login")[1]["installId"]);
+                Assert.Equal(new[] { "s1", "s1", "s2" }, server.Bodies("sendMessage").Select(b => (string)b["session"]));
+                Assert.Equal("hi", (string)server.Bodies("sendMessage")[2]["messageText"]);
+
+                var started = new TaskCompletionSource<bool>();
+                var release = new TaskCompletionSource<int>();
+                var running = queue.Send(async token => { started.SetResult(true); return await release.Task; });
+                var waiting = queue.Send(async token => { await Task.Yield(); return 5; });
+                await Within(started.Task);
+                queue.Stop();
+                queue.Start();
+                await Task.Delay(200);
+                Assert.True(waiting.IsCanceled);
+                Assert.Equal(6, await Within(queue.Send(async token => { await Task.Yield(); return 6; })));
+                release.SetResult(4);
+                Assert.Equal(4, await Within(running));
             }
         }
 

@@ -53,9 +53,8 @@ namespace Flamingo.Droid.Notifications
 			// A message with no extras is ignored and shows no notification.
 			if (intent != null && intent.Extras != null) {
 				var title = intent.Extras.GetString ("title");
-				// The message text arrives URL-encoded; a missing message string reaches the
-				// decoder as null.
-				var message = Java.Net.URLDecoder.Decode (intent.Extras.GetString ("message"), "UTF-8");
+				// The message text arrives URL-encoded; a missing message string decodes as empty.
+				var message = Java.Net.URLDecoder.Decode (intent.Extras.GetString ("message") ?? "", "UTF-8");
 
 				var notificationType = intent.Extras.GetString("notificationType");
 				bool errorHandled = false;

@@ -73,8 +73,8 @@ namespace Flamingo.Droid.Utils
         /// </summary>
         public static Bitmap GetPhoto(Activity activity, string contactId)
         {
-            Stream inputStream = DisplayPhoto(activity, long.Parse(contactId));
-            return inputStream == null ? null : BitmapFactory.DecodeStream(inputStream);
+            using (Stream inputStream = DisplayPhoto(activity, long.Parse(contactId)))
+                return inputStream == null ? null : BitmapFactory.DecodeStream(inputStream);
         }
 
         private static Stream DisplayPhoto(Activity activity, long contactId)

@@ -97,10 +97,15 @@ namespace Flamingo.Common.MessageProcessing
 		{
 			_stopRequest.Cancel();
 
-			while (_queue.Count > 0)
+			lock (_queue)
 			{
-				var messageTask = _queue.Dequeue();
-				messageTask.Cancel();
+				while (_queue.Count > 0)
+				{
+					var messageTask = _queue.Dequeue();
+					messageTask.Cancel();
+				}
+
+				_event.Reset();
 			}
 		}
 
@@ -125,14 +130,15 @@ namespace Flamingo.Common.MessageProcessing
 			{
 				_event.WaitOne();
 
-				if (cancellationToken.IsCancellationRequested)
-				{
-					break;
-				}
-
 				IMessageTask messageTask;
 				lock (_queue)
 				{
+					// Checked under the lock, as Stop empties the queue after cancelling.
+					if (cancellationToken.IsCancellationRequested)
+					{
+						break;
+					}
+
 					messageTask = _queue.Dequeue();
 
 					if (_queue.Count == 0)
@@ -157,9 +163,17 @@ namespace Flamingo.Common.MessageProcessing
 					}
 					catch (SessionLostException ex)
 					{
-						// After a fresh login, the request runs again.
+						// After a fresh login, the request runs again. A failed login is retried
+						// with it after the delay.
 						completed = false;
-						await _authFacade.Login(CancellationToken.None);
+						try
+						{
+							await _authFacade.Login(CancellationToken.None);
+						}
+						catch (Exception)
+						{
+							await Task.Delay(RetryingTimeout);
+						}
 					}
 					catch (Exception ex)
 					{
