@@ -1,7 +1,7 @@
 namespace Network.Http
 {
     /// <summary>
-    /// Arguments of IHttpExceptionHandler; no job calls that handler yet.
+    /// Arguments of IHttpExceptionHandler; nothing calls that handler yet.
     /// </summary>
     public class HandleExceptionParams
     {

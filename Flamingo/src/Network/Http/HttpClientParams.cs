@@ -1,7 +1,7 @@
 namespace Network.Http
 {
     /// <summary>
-    /// Arguments of IHttpClientFactory; no job calls that factory yet.
+    /// Arguments of IHttpClientFactory; nothing calls that factory yet.
     /// </summary>
     public class HttpClientParams
     {

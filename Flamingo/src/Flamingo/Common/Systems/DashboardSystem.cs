@@ -7,8 +7,8 @@ using Flamingo.Common.Utils;
 namespace Flamingo.Common.Systems
 {
     /// <summary>
-    /// Only the constructor is shown, so Balance, FriendsCount, DailyBonus and _bonuses keep their
-    /// default values: 0 and null.
+    /// Nothing sets Balance, FriendsCount, DailyBonus or _bonuses yet, so they keep their default
+    /// values: 0 and null.
     /// </summary>
     public class DashboardSystem
     {

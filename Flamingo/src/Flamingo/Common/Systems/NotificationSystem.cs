@@ -1,7 +1,7 @@
 namespace Flamingo.Common.Systems
 {
     /// <summary>
-    /// Registered by the Bootstrapper; no job calls it yet.
+    /// Registered by the Bootstrapper; nothing calls it yet.
     /// </summary>
     public class NotificationSystem
     {

@@ -3,7 +3,7 @@ using Network.Services;
 namespace Flamingo.Common.Services.Dashboard
 {
     /// <summary>
-    /// Dashboard calls for the current session; DashboardSystem holds it, and no job calls it yet.
+    /// Dashboard calls for the current session; DashboardSystem holds it, and nothing calls it yet.
     /// </summary>
     public class DashboardService
     {
