@@ -38,8 +38,7 @@ namespace Flamingo.Droid
             {
                 return defaultValue;
             }
-            var obj = JsonSerializer.DeserializeFromString<T>(value);
-            return obj;
+            return JsonSerializer.DeserializeFromString<T>(value);
         }
 
         public void Set<T>(string key, T value)

@@ -32,9 +32,7 @@ namespace Flamingo.Droid
             // Null references map to null; default value types, such as 0, are still wrapped.
             if (Object.Equals(value, default(TObject)) && !typeof(TObject).IsValueType)
                 return null;
-            var holder = new JavaHolder(value);
-
-            return holder;
+            return new JavaHolder(value);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Flamingo.Droid
 				int width = MeasureSpec.GetSize(widthMeasureSpec);
 				// Height keeps the drawable's aspect ratio at the available width, rounding up;
 				// e.g. width 300 with a 200x100 image gives 150.
-				int height = (int)Math.Ceiling((float)width * (float)d.IntrinsicHeight / d.IntrinsicWidth);
+				int height = (int)Math.Ceiling((float)width * d.IntrinsicHeight / d.IntrinsicWidth);
 				SetMeasuredDimension(width, height);
 			}
 			else

@@ -74,8 +74,8 @@ namespace Flamingo.Droid.Platform
 			var vibrate = (Vibrator)_context.GetSystemService (Context.VibratorService);
 			
 			AudioManager manager = (AudioManager)_context.GetSystemService(Context.AudioService);
-			float actualVolume = (float)manager.GetStreamVolume(Android.Media.Stream.Notification);
-			float maxVolume = (float)manager.GetStreamMaxVolume(Android.Media.Stream.Notification);
+			float actualVolume = manager.GetStreamVolume(Android.Media.Stream.Notification);
+			float maxVolume = manager.GetStreamMaxVolume(Android.Media.Stream.Notification);
 			// Scales playback to the user's notification volume, e.g. level 5 of max 7 gives about
 			// 0.71.
 			float volume = actualVolume / maxVolume;

@@ -61,9 +61,7 @@ namespace Flamingo.Common.Facades
         /// </summary>
         public async Task<Tuple<Boolean, int>> Verify(int code, CancellationToken cancellationToken)  
         {
-            var result = await _authService.ConfirmateBySms(_settings.InstallId, code, cancellationToken);
-            
-            return result;
+            return await _authService.ConfirmateBySms(_settings.InstallId, code, cancellationToken);
         }
 
         /// <summary>

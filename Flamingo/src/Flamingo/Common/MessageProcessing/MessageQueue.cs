@@ -161,7 +161,7 @@ namespace Flamingo.Common.MessageProcessing
 					{
 						throw;
 					}
-					catch (SessionLostException ex)
+					catch (SessionLostException)
 					{
 						// After a fresh login, the request runs again. A failed login is retried
 						// with it after the delay.
@@ -175,7 +175,7 @@ namespace Flamingo.Common.MessageProcessing
 							await Task.Delay(RetryingTimeout);
 						}
 					}
-					catch (Exception ex)
+					catch (Exception)
 					{
 						completed = false;
 						// The request is rebuilt from its function on every retry, and there is no

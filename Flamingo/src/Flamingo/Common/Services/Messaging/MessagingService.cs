@@ -35,7 +35,7 @@ namespace Flamingo.Common.Services.Messaging
 
 			// The cancellation token is never passed on, so cancelling has no effect on the
 			// request.
-			var result = await _messagingService.SendMessage(request)
+			await _messagingService.SendMessage(request)
 				.WrapException(ServiceUtils.WrapException)
 				.ConfigureAwait(continueOnCapturedContext: false);
 			
@@ -139,7 +139,7 @@ namespace Flamingo.Common.Services.Messaging
 				Timestamp = timestamp
 			};
 
-			var result = await _messagingService.RemoveMessages(request)
+			await _messagingService.RemoveMessages(request)
 				.WrapException(ServiceUtils.WrapException)
 				.ConfigureAwait(continueOnCapturedContext: false);
 

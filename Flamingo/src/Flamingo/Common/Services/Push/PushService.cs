@@ -38,10 +38,9 @@ namespace Flamingo.Common.Services.Push
 			};
 
 			// The response is not inspected; only a thrown exception signals failure.
-			var result =
-				await _pushService.RegisterForPushNotifications(request)
-					.WrapException(ServiceUtils.WrapException)
-					.ConfigureAwait(continueOnCapturedContext: false);
+			await _pushService.RegisterForPushNotifications(request)
+				.WrapException(ServiceUtils.WrapException)
+				.ConfigureAwait(continueOnCapturedContext: false);
 
 			return Unit.Nothing;
 		} 
