@@ -37,24 +37,24 @@ class State
     readonly Dictionary<string, string> sessions = new(); // session id -> install id
     long seq;
 
-    static string S(JsonObject b, string k) => b[k]?.ToString();
-    static string[] L(JsonObject b, string k) => b[k] is JsonArray a ? a.Select(x => x?.ToString()).ToArray() : [];
+    static string Str(JsonObject b, string k) => b[k]?.ToString();
+    static string[] StrList(JsonObject b, string k) => b[k] is JsonArray a ? a.Select(x => x?.ToString()).ToArray() : [];
     static string NewId() => Guid.NewGuid().ToString("N");
     static long Now() => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
-    User U(string phone) => users.TryGetValue(phone, out var u) ? u : users[phone] = new User();
+    User UserOf(string phone) => users.TryGetValue(phone, out var u) ? u : users[phone] = new User();
     bool Verified(string phone) => installs.Values.Any(i => i.Phone == phone && i.Verified);
-    bool Live(string from, string to) => U(from).Interests.TryGetValue(to, out var t) && t > DateTime.UtcNow;
+    bool Live(string from, string to) => UserOf(from).Interests.TryGetValue(to, out var t) && t > DateTime.UtcNow;
 
     Install InstallOf(JsonObject b) =>
-        installs.TryGetValue(S(b, "installId") ?? "", out var i) ? i : throw new Fail("E_LOGIN_FAILED");
+        installs.TryGetValue(Str(b, "installId") ?? "", out var i) ? i : throw new Fail("E_LOGIN_FAILED");
 
     string Me(JsonObject b) =>
-        sessions.TryGetValue(S(b, "session") ?? "", out var id) ? installs[id].Phone : throw new Fail("E_SESSION_EXPIRED");
+        sessions.TryGetValue(Str(b, "session") ?? "", out var id) ? installs[id].Phone : throw new Fail("E_SESSION_EXPIRED");
 
     void Deliver(string to, string from, string text, string type)
     {
-        var u = U(to);
+        var u = UserOf(to);
         u.Pending.Add(new Msg(++seq, from, text, Now(), type));
         if (u.Push != null) Console.WriteLine($"Push to {to} ({u.Push}): {(type == "" ? "newMessage" : type)} from {from}");
     }
@@ -65,8 +65,8 @@ class State
         {
             case "authorization/register":
             {
-                var phone = S(b, "phone");
-                if (++U(phone).Registrations > 5) throw new Fail("E_TO_MANY_REGISTRATION_ATTEMPS");
+                var phone = Str(b, "phone");
+                if (++UserOf(phone).Registrations > 5) throw new Fail("E_TO_MANY_REGISTRATION_ATTEMPS");
                 var id = NewId();
                 installs[id] = new Install { Phone = phone, Code = Random.Shared.Next(1000, 10000).ToString() };
                 Console.WriteLine($"SMS to {phone}: {installs[id].Code}");
@@ -75,15 +75,15 @@ class State
             case "authorization/confirmBySMS":
             {
                 var i = InstallOf(b);
-                if (S(b, "code") != i.Code) throw new Fail("E_INVALID_VERIFICATION_CODE");
+                if (Str(b, "code") != i.Code) throw new Fail("E_INVALID_VERIFICATION_CODE");
                 i.Verified = true;
-                return new JsonObject { ["success"] = true, ["balance"] = U(i.Phone).Balance.ToString() };
+                return new JsonObject { ["success"] = true, ["balance"] = UserOf(i.Phone).Balance.ToString() };
             }
             case "authorization/login":
             {
                 var i = InstallOf(b);
                 if (!i.Verified) throw new Fail("E_UNAUTHORIZED");
-                var iid = S(b, "installId");
+                var iid = Str(b, "installId");
                 foreach (var k in sessions.Where(x => x.Value == iid).Select(x => x.Key).ToList()) sessions.Remove(k);
                 var id = NewId();
                 sessions[id] = iid;
@@ -92,27 +92,27 @@ class State
             case "authorization/unregister":
             {
                 InstallOf(b);
-                var iid = S(b, "installId");
+                var iid = Str(b, "installId");
                 installs.Remove(iid);
                 foreach (var k in sessions.Where(x => x.Value == iid).Select(x => x.Key).ToList()) sessions.Remove(k);
                 return new JsonObject();
             }
         }
         var me = Me(b);
-        var u = U(me);
+        var u = UserOf(me);
         switch (route)
         {
             case "relationships/updatePhonebook":
-                u.Book = L(b, "phonebook").Except(L(b, "phonesRemoved")).Union(L(b, "phonesAdded")).ToHashSet();
+                u.Book = StrList(b, "phonebook").Except(StrList(b, "phonesRemoved")).Union(StrList(b, "phonesAdded")).ToHashSet();
                 return new JsonObject();
             case "relationships/getFriends":
                 return new JsonObject { ["items"] = new JsonArray(u.Book.Where(Verified).Select(p => (JsonNode)p).ToArray()) };
             case "interests/sendInterest":
             {
-                var to = S(b, "phone");
+                var to = Str(b, "phone");
                 if (u.Balance <= 0) throw new Fail("E_NOT_ENOUGH_BALANCE");
                 u.Balance--;
-                u.Interests[to] = DateTime.UtcNow.AddDays(int.Parse(S(b, "interestPeriodId")));
+                u.Interests[to] = DateTime.UtcNow.AddDays(int.Parse(Str(b, "interestPeriodId")));
                 Deliver(to, me, "New interest", "newInterest");
                 if (Live(to, me))
                 {
@@ -122,12 +122,12 @@ class State
                 return new JsonObject { ["interest"] = new JsonObject { ["connected"] = Live(to, me), ["expired"] = !Live(me, to) }, ["newBalance"] = u.Balance.ToString() };
             }
             case "interests/removeInterest":
-                u.Interests.Remove(S(b, "phone"));
+                u.Interests.Remove(Str(b, "phone"));
                 return new JsonObject();
             case "messaging/sendMessage":
             {
-                var text = S(b, "messageText");
-                Deliver(S(b, "phoneNumber"), me, text, "");
+                var text = Str(b, "messageText");
+                Deliver(Str(b, "phoneNumber"), me, text, "");
                 return new JsonObject { ["text"] = text, ["datetime"] = Now().ToString(), ["type"] = "" };
             }
             case "messaging/getAllMessages":
@@ -143,17 +143,17 @@ class State
                 };
             case "messaging/removeMessages":
             {
-                var ts = long.Parse(S(b, "timestamp"));
+                var ts = long.Parse(Str(b, "timestamp"));
                 u.Pending.RemoveAll(m => m.Id <= ts);
                 return new JsonObject();
             }
             case "messaging/saveEncryptionKey":
-                u.Key = S(b, "key");
+                u.Key = Str(b, "key");
                 return new JsonObject { ["success"] = true };
             case "messaging/getEncryptionKey":
-                return new JsonObject { ["key"] = U(S(b, "phone")).Key };
+                return new JsonObject { ["key"] = UserOf(Str(b, "phone")).Key };
             case "push/registerForPushNotifications":
-                u.Push = S(b, "deviceToken");
+                u.Push = Str(b, "deviceToken");
                 return new JsonObject();
         }
         throw new Fail("");
