@@ -28,12 +28,12 @@ namespace Flamingo.Droid.Platform
             // contact's E164 number; one other phone is enough to show it.
             if (ChatScreen.Contact != null)
             {
-                var canClose = false;
+                var hasOtherPhone = false;
                 foreach (var phone in incomingPhones)
                 {
-                    canClose = canClose || phone != ChatScreen.Contact.Phone.E164;
+                    hasOtherPhone = hasOtherPhone || phone != ChatScreen.Contact.Phone.E164;
                 }
-                if (!canClose)
+                if (!hasOtherPhone)
                     return;
             }
 

@@ -114,11 +114,11 @@ namespace Flamingo.Common.Services.Messaging
 					var phone = long.Parse(messagesFromPhone.Phone);
 					// Datetime is read as a Unix time value, e.g. "0" maps to the Unix epoch.
 					var date = StringUtils.FromUnixTime(long.Parse(tangoMessage.Datetime));
-					// Any non-empty Type marks the message as incoming; a null or empty Type means
-					// outgoing.
-					bool isIncoming = !string.IsNullOrEmpty(tangoMessage.Type);
+					// Any non-empty Type marks the message as a notification; a null or empty Type
+					// means a plain message.
+					bool isNotification = !string.IsNullOrEmpty(tangoMessage.Type);
 
-					messages.Add(new Data.BL.IncomingMessage(tangoMessage.Text, phone, date, isIncoming));
+					messages.Add(new Data.BL.IncomingMessage(tangoMessage.Text, phone, date, isNotification));
 				}
 			}
 
